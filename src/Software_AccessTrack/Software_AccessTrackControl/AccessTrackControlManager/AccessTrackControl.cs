@@ -26,7 +26,7 @@ namespace AccessTrackControlManager
             log4net.Config.BasicConfigurator.Configure();
             AccessLogic.DataBase.ConnectionString = ConfigurationManager.ConnectionStrings["AccessTrack"].ConnectionString;
             AccessTrackControl control = new AccessTrackControl();
-            TcpListener listener = new TcpListener(IPAddress.Any, Properties.Settings.Default.portTCP);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, Properties.Settings.Default.portTCP);
             listener.Start();
             while (true)
             {
