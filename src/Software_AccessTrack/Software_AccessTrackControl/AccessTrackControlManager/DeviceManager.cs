@@ -95,8 +95,7 @@ namespace AccessTrackControlManager
                                                         idUser, tz, doors);
                                                     
                                                     zone.AddDevicesInbioAuthorizations(dev.IdDevice, authoData);
-                                                    string data1 = "";
-                                                    dev.InbioData(2, "userauthorize", "Pin=" + idUser, "", "", out data1);
+                                                    dev.InbioData(2, "userauthorize", "Pin=" + idUser, "", "", out _);
                                                 }
                                             }
                                         }
